@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace dorsato
+{
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}
