@@ -8,9 +8,6 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Globalization;
 using System.IO;
-using Sage.Server.SData;
-using Sage.Server.Business.SData;
-using Sage.Server.Business;
 using Sage.Common.Syndication;
 
 namespace dorsato

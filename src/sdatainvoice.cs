@@ -188,6 +188,7 @@ namespace dorsato
             sildata.taxCodes.Entries.Add(t);
   
             // finish off the line
+            sildata.taxTotal = (Decimal)taxTotal;
             sildata.grossTotal = (Decimal)grossTotal;
             // Here discount is taken as a per-unit amount. For example 0.50 off each of 3 units
             // gives a discountTotal of 1.50.
