@@ -20,9 +20,10 @@ namespace dorsato
     {
         public List<LineItem> cart = new List<LineItem>();
         /// <summary>
-        /// Indexed by cart position, so product[i] must always describe cart[i]. Lines are only
-        /// ever appended, and empty() leaves old entries in place; the next new line overwrites
-        /// them by index. The array holds at most 1000 lines.
+        /// Indexed by cart position, so product[i] must always describe cart[i]. Lines are
+        /// appended, removeItem moves the later entries down with their lines, and empty() leaves
+        /// old entries in place; the next new line overwrites them by index. The array holds at
+        /// most 1000 lines.
         /// </summary>
         private Product[] product =  new Product[1000];
         private double _total;
@@ -390,9 +391,9 @@ namespace dorsato
                     int j = 0;
                     // Row 0 holds the break quantities and row 1 the percentages. The scan stops
                     // at the first break that is zero or above Qty. Example: breaks 1, 5, 10 and
-                    // Qty 7 stop at j = 1 (break 5), and row 1 at j = 1 is applied. The matrix
-                    // must have at least 11 columns, because j + 1 can reach 10.
-                    while (j < 10 && product[i].Price_Matrix[0, j + 1] > 0 && product[i].Price_Matrix[0, j + 1] <= cart[i].Qty)
+                    // Qty 7 stop at j = 1 (break 5), and row 1 at j = 1 is applied. The scan
+                    // ends at j = 9, the last of the ten breaks.
+                    while (j < 9 && product[i].Price_Matrix[0, j + 1] > 0 && product[i].Price_Matrix[0, j + 1] <= cart[i].Qty)
                     {
                         j++;
                     }
@@ -708,6 +709,14 @@ namespace dorsato
         {
             cart = new List<LineItem>();
             Size = 0;
+        }
+        /// <summary>
+        /// Removes line x together with its product.
+        /// </summary>
+        public void removeItem(int x)
+        {
+            cart.RemoveAt(x);
+            Array.Copy(product, x + 1, product, x, cart.Count - x);
         }
         public string getItemcode(int x)
         {

@@ -797,6 +797,7 @@ namespace dorsato
                 customersfound.Items.Clear();
                 basket = new Cart();
                 customer = new Customer();
+                invoice = new Invoice { Till = invoice.Till, User = user.username };
                 saleTab.IsEnabled = false;
                 paymentTab.IsEnabled = false;
                 custTab.IsSelected = true;
@@ -834,6 +835,7 @@ namespace dorsato
                 if (found && String.Equals(reader["password"].ToString(), passwordBox.Password, StringComparison.Ordinal))
                 {
                     user.username = reader["username"].ToString();
+                    invoice.User = user.username;
                     if (reader["CanCredit"].ToString() == "Y") user.CanCredit = true;
                     if (reader["IsManager"].ToString() == "Y") user.IsManager = true;
                     if (reader["IsAdministrator"].ToString() == "Y") user.IsAdministrator = true;
@@ -1173,9 +1175,9 @@ namespace dorsato
                         zlist[counter].Invoice_number = Convert.ToInt32(invreader["INVOICE_NUMBER"]);
                         zlist[counter].Invoice_date = invreader["INVOICE_DATE"].ToString().Trim();
                         zlist[counter].Customer = invreader["ACCOUNT_REF"].ToString().Trim();
-                        zlist[counter].Total_NETT = Convert.ToInt32(invreader["INVOICE_NET"]);
-                        zlist[counter].VAT = Convert.ToInt32(invreader["INVOICE_TAX"]);
-                        zlist[counter].Total_GROSS = Convert.ToInt32(invreader["INVOICE_GROSS"]);
+                        zlist[counter].Total_NETT = Convert.ToDouble(invreader["INVOICE_NET"]);
+                        zlist[counter].VAT = Convert.ToDouble(invreader["INVOICE_TAX"]);
+                        zlist[counter].Total_GROSS = Convert.ToDouble(invreader["INVOICE_GROSS"]);
                         zlist[counter].PayType = invreader["PAYMENT_REF"].ToString().Trim();
                         counter++;
                     }
@@ -1541,7 +1543,7 @@ namespace dorsato
         {
             if (items_grid.SelectedIndex >= 0)
             {
-                basket.cart.Remove(basket.cart[items_grid.SelectedIndex]);
+                basket.removeItem(items_grid.SelectedIndex);
                 basket.checkDiscount();
                 basket.getTotal();
                 redraw();
