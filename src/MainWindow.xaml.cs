@@ -834,6 +834,7 @@ namespace dorsato
                 bool found = reader.Read();
                 if (found && String.Equals(reader["password"].ToString(), passwordBox.Password, StringComparison.Ordinal))
                 {
+                    user = new User();
                     user.username = reader["username"].ToString();
                     invoice.User = user.username;
                     if (reader["CanCredit"].ToString() == "Y") user.CanCredit = true;

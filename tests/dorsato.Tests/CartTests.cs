@@ -10,7 +10,7 @@ namespace dorsato.Tests
         {
             Cart basket = new Cart();
             basket.settlement_disc_val = 2.5;
-            basket.cart.Add(new LineItem("A1", "Widget", 1, 100.00, 0, 20, "T1", false));
+            basket.cart.Add(new LineItem("A1", "Widget", 4, 26.00, 1.00, 20, "T1", false));
 
             basket.round_cart();
             basket.getTotal();
