@@ -5,19 +5,24 @@ using Sage.Common.Syndication;
 
 namespace Sage.Integration.Accounts50.SDOAdapter.Feeds
 {
-    public class tradingAccountFeedEntry
+    /// <summary>
+    /// An entry that stands for a resource of the service, known by its UUID.
+    /// </summary>
+    public class resourceFeedEntry
     {
         public Guid UUID { get; set; }
     }
 
-    public class commodityFeedEntry
+    public class tradingAccountFeedEntry : resourceFeedEntry
     {
-        public Guid UUID { get; set; }
     }
 
-    public class bankAccountCustomerFeedEntry
+    public class commodityFeedEntry : resourceFeedEntry
     {
-        public Guid UUID { get; set; }
+    }
+
+    public class bankAccountCustomerFeedEntry : resourceFeedEntry
+    {
     }
 
     public class taxCodeFeedEntry
@@ -29,31 +34,30 @@ namespace Sage.Integration.Accounts50.SDOAdapter.Feeds
     {
     }
 
-    public class salesInvoiceLineFeedEntry
+    /// <summary>
+    /// What the lines of invoices and credit notes share.
+    /// </summary>
+    public class salesLineFeedEntry
     {
         public string type { get; set; }
-        public string reference { get; set; }
         public decimal quantity { get; set; }
         public decimal actualPrice { get; set; }
         public decimal netTotal { get; set; }
         public decimal taxTotal { get; set; }
         public decimal grossTotal { get; set; }
-        public decimal discountTotal { get; set; }
         public decimal invoiceLineDiscountAmount { get; set; }
-        public taxCodeFeed taxCodes { get; set; }
         public commodityFeedEntry commodity { get; set; }
     }
 
-    public class salesCreditLineFeedEntry
+    public class salesInvoiceLineFeedEntry : salesLineFeedEntry
     {
-        public string type { get; set; }
-        public decimal quantity { get; set; }
-        public decimal actualPrice { get; set; }
-        public decimal netTotal { get; set; }
-        public decimal taxTotal { get; set; }
-        public decimal grossTotal { get; set; }
-        public decimal invoiceLineDiscountAmount { get; set; }
-        public commodityFeedEntry commodity { get; set; }
+        public string reference { get; set; }
+        public decimal discountTotal { get; set; }
+        public taxCodeFeed taxCodes { get; set; }
+    }
+
+    public class salesCreditLineFeedEntry : salesLineFeedEntry
+    {
     }
 
     public class receiptFeedEntry
@@ -68,9 +72,11 @@ namespace Sage.Integration.Accounts50.SDOAdapter.Feeds
         public bankAccountCustomerFeedEntry bankAccount { get; set; }
     }
 
-    public class salesInvoiceFeedEntry
+    /// <summary>
+    /// What the heads of invoices and credit notes share.
+    /// </summary>
+    public class salesDocumentFeedEntry
     {
-        public string reference { get; set; }
         public string reference2 { get; set; }
         public DateTime date { get; set; }
         public DateTime taxDate { get; set; }
@@ -78,20 +84,18 @@ namespace Sage.Integration.Accounts50.SDOAdapter.Feeds
         public decimal settlementDiscountAmount { get; set; }
         public decimal invoiceDiscountAmount { get; set; }
         public tradingAccountFeedEntry tradingAccount { get; set; }
+    }
+
+    public class salesInvoiceFeedEntry : salesDocumentFeedEntry
+    {
+        public string reference { get; set; }
         public salesInvoiceLineFeed salesInvoiceLines { get; set; }
         public receiptFeed receipts { get; set; }
         public financialAccountFeed financialAccounts { get; set; }
     }
 
-    public class salesCreditFeedEntry
+    public class salesCreditFeedEntry : salesDocumentFeedEntry
     {
-        public string reference2 { get; set; }
-        public DateTime date { get; set; }
-        public DateTime taxDate { get; set; }
-        public string currency { get; set; }
-        public decimal settlementDiscountAmount { get; set; }
-        public decimal invoiceDiscountAmount { get; set; }
-        public tradingAccountFeedEntry tradingAccount { get; set; }
         public salesCreditLineFeed salesCreditLines { get; set; }
     }
 
