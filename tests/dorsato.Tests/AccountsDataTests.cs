@@ -60,6 +60,18 @@ namespace dorsato.Tests
         }
 
         [Fact]
+        public void Company_details_for_the_invoice_head_are_read()
+        {
+            Company company = new Company();
+
+            Assert.Equal("Counter Supplies Ltd", company.Name);
+            Assert.Equal("Townham", company.Address_3);
+            Assert.Equal("TH1 1AA", company.Post_Code);
+            Assert.Equal("sales@counter.example", company.email);
+            Assert.Equal("GB123456789", company.Vat_number);
+        }
+
+        [Fact]
         public void Available_credit_is_limit_less_balance()
         {
             Customer customer = new Customer { CREDIT_LIMIT = 500, BALANCE = 620 };
