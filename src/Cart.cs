@@ -740,7 +740,7 @@ namespace dorsato
         }
         public double getVat(int x)
         {
-            return cart[x].VAT;
+            return Math.Round((cart[x].Total - (cart[x].Total / 100 * settlement_disc_val)) * (cart[x].VAT / 100), 2, MidpointRounding.AwayFromZero);
         }
         public string getVatCode(int x)
         {
@@ -783,7 +783,7 @@ namespace dorsato
             SqlDataReader myReader = cmd.ExecuteReader();
             while (myReader.Read())
             {
-                if (myReader.RecordsAffected > 0)
+                if (myReader["ParentGroup"] != DBNull.Value)
                 {
                     parent = Convert.ToInt32(myReader["ParentGroup"]);
                 }

@@ -17,6 +17,7 @@ namespace dorsato.Tests
 
             Assert.Equal(100.00, basket.Total, 2);
             Assert.Equal(19.50, basket.VAT, 2);
+            Assert.Equal(19.50, basket.getVat(0), 2);
         }
 
         [Fact]
