@@ -14,6 +14,7 @@ namespace dorsato
         public string CONTACT { get; set; }
         public string REF { get; set; }
         public string TELEPHONE { get; set; }
+        public string E_MAIL { get; set; }
 
         public Address()
         {

@@ -38,10 +38,10 @@ namespace dorsato
         {
 
             // The non-short-circuit | runs all three checks. Any failure shows the same message
-            // and keeps the dialog open.
+            // and keeps the dialog open. The quantity must be a whole number.
             if (!IsNum(discountbox.Text)
                 | !IsNum(pricebox.Text)
-                | !IsNum(qtybox.Text))
+                | !Regex.IsMatch(qtybox.Text, "^[0-9]+$"))
             {
                 MessageBox.Show("invalid discount");
                 return;
@@ -63,11 +63,12 @@ namespace dorsato
 
 
         /// <summary>
-        /// Digits and dots only: "-1" and "" fail, while "." and "1.2.3" pass.
+        /// Digits with at most one decimal point between digits: "12" and "12.50" pass, while "-1",
+        /// "", "." and "1.2.3" fail.
         /// </summary>
         public bool IsNum(string pNumber)
         {
-            return Regex.IsMatch(pNumber, "^[0-9.]+$");
+            return Regex.IsMatch(pNumber, @"^[0-9]+(\.[0-9]+)?$");
         }
 
 

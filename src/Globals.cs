@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Data.Odbc;
 using System.Windows;
 
 namespace dorsato
@@ -164,6 +165,22 @@ namespace dorsato
         }
 
 
+
+        /// <summary>
+        /// Counts the rows that a SELECT command returns by reading them, because an ODBC driver
+        /// may give -1 as a SELECT's RecordsAffected. The command can then be run again.
+        /// </summary>
+        public static int rowcount(OdbcCommand cmd)
+        {
+            OdbcDataReader rows = cmd.ExecuteReader();
+            int count = 0;
+            while (rows.Read())
+            {
+                count++;
+            }
+            rows.Close();
+            return count;
+        }
 
         /// <summary>
         /// Appends one line per call in the form "time   :   text[section]". A write failure is

@@ -100,23 +100,23 @@ namespace dorsato
         }
 
         /// <summary>
-        /// Order matters: calc_seq rebuilds the tree and renumbers seq depth first, the sort then
-        /// makes list index equal display order, and calc_level recomputes level from the new
-        /// parents. The button handlers rely on index z and z - 1 or z + move_one being neighbours
-        /// on screen.
+        /// Order matters: calc_level recomputes level from the new parents, so the headers that
+        /// calc_seq builds match groupoutput; calc_seq rebuilds the tree and renumbers seq depth
+        /// first, and the sort then makes list index equal display order. The button handlers rely
+        /// on index z and z - 1 or z + move_one being neighbours on screen.
         /// </summary>
         void redrawgroups()
         {
             groupsTree.Items.Clear();
+            calc_level();
             calc_seq();
             groups.Sort((p1, p2) => p1.seq.CompareTo(p2.seq));
-            calc_level();
 
             groups_tmp = null;
             groups_tmp = new List<Group>();
 
             seq = 0;
-            int firstparent = groups[0].ParentGroup;
+            int firstparent = groups.Count > 0 ? groups[0].ParentGroup : 0;
             groupsTree.Focus();
         }
 
@@ -307,7 +307,7 @@ namespace dorsato
 
         /// <summary>
         /// Moves the group up one tier: its new parent is its old parent's parent, and level is not
-        /// lowered below 0. Index 0 never reaches this branch.
+        /// lowered below 0. A root group keeps parent 0.
         /// </summary>
         private void taboutbutton_Click(object sender, RoutedEventArgs e)
         {
@@ -322,7 +322,7 @@ namespace dorsato
                 }
                 //--- decrease group level
 
-                if (z > 0)
+                if (groups[z].ParentGroup != 0)
                 {
                     groups[z].ParentGroup = findparentcat(groups[z].ParentGroup);
                 }

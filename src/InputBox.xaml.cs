@@ -66,9 +66,9 @@ namespace dorsato
 
         public bool IsNum(string pNumber)
         {
-            // Digits are needed on both sides of one middle character, so "12.50" passes but "12"
-            // and ".5" do not.
-            return System.Text.RegularExpressions.Regex.IsMatch(pNumber, @"^[0-9]+.[0-9]+$");
+            // Digits with at most one decimal point between digits, so "12" and "12.50" pass but
+            // ".5" and "12a5" do not.
+            return System.Text.RegularExpressions.Regex.IsMatch(pNumber, @"^[0-9]+(\.[0-9]+)?$");
         } 
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
 
@@ -56,7 +57,8 @@ namespace dorsato
 
         /// <summary>
         /// Reads INVOICE_REF, adds one and writes it back to the row with PRIME='1', so 1041
-        /// becomes 1042.
+        /// becomes 1042. The read and the write share one serializable transaction, so two tills
+        /// can't take the same number: one of them fails instead.
         /// </summary>
         public void getInvoiceNumber()
         {
@@ -64,8 +66,10 @@ namespace dorsato
             SqlConnection conn = new SqlConnection(DBstring);
             conn.Open();
 
+            SqlTransaction trans = conn.BeginTransaction(IsolationLevel.Serializable);
+
             string sql = "SELECT INVOICE_REF FROM CONTROL;";
-            SqlCommand dbcmd = new SqlCommand(sql, conn);
+            SqlCommand dbcmd = new SqlCommand(sql, conn, trans);
             dbcmd.ExecuteNonQuery();
 
             SqlDataReader dataReader = dbcmd.ExecuteReader();
@@ -77,8 +81,9 @@ namespace dorsato
             }
             dataReader.Close();
             sql = "UPDATE Control SET INVOICE_REF = " + Invoice_number + " WHERE PRIME='1';";
-            dbcmd = new SqlCommand(sql, conn);
+            dbcmd = new SqlCommand(sql, conn, trans);
             dbcmd.ExecuteNonQuery();
+            trans.Commit();
             conn.Close();
         }
 

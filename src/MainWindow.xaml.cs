@@ -175,6 +175,7 @@ namespace dorsato
                             break;
                     }
                 }
+                readerJW.Close();
             }
             catch (Exception ErrorJW)
             {
@@ -205,8 +206,8 @@ namespace dorsato
                 {
                     customersfound.Items.Add(customer.Addresses[I].ADDRESS1 + "," + customer.Addresses[I].ADDRESS2 + "," + customer.Addresses[I].ADDRESS3 + "," + customer.Addresses[I].ADDRESS4 + "," + customer.Addresses[I].POST_CODE);
                 }
+                paymentTab.IsEnabled = true;
             }
-            paymentTab.IsEnabled = true;
         }
 
         private void make_columns_readonly()
@@ -440,7 +441,7 @@ namespace dorsato
             double paidBack = invoice.Cash + invoice.Creditcard + invoice.Cheque;
             if (paidBack > invoice.Total_GROSS && invoice.Total_GROSS > 0)
             {
-                invoice.Change = invoice.Total_GROSS - paidBack;
+                invoice.Change = paidBack - invoice.Total_GROSS;
                 MessageBox.Show("Change due: " + invoice.Change.ToString());
                 invoice.Cash = invoice.Cash - invoice.Change;
             }
@@ -584,6 +585,7 @@ namespace dorsato
                 Console.WriteLine("ErrorJW: " + ErrorJW.ToString());
                 MessageBox.Show(ErrorJW.ToString());
                 Globals.Writelog("commit", ErrorJW.ToString(), 0);
+                return false;
             }
 
             //*********************************S-Data Insert************************************
@@ -792,7 +794,8 @@ namespace dorsato
             if (customer.CREDIT_LIMIT > ((customer.BALANCE + invoice.Total_GROSS) - (invoice.Cash + invoice.Cheque + invoice.Creditcard)))
             {
                 Globals.Writelog("complete_button_Click", "Entering...", 3);
-                commit();
+                if (!commit())
+                    return;
                 Globals.Writelog("complete_button_Click", "Commit complete", 3);
                 xmlout();
                 Globals.Writelog("complete_button_Click", "xmlout complete", 3);
@@ -1110,6 +1113,8 @@ namespace dorsato
                 if (dataReader.GetString(1) != "")
                     checkgroup(dataReader.GetInt32(0));
             }
+            dataReader.Close();
+            dBConnection.Close();
         }
 
         public bool checkgroup(int groupid)

@@ -80,8 +80,8 @@ namespace dorsato
             };
             thisReader.Close();
             consql.Close();
-            // Rows are appended to whatever listx already holds. The callers that switch account
-            // replace listx with a new list before calling this.
+            // Rows are appended to whatever listx already holds, so every caller replaces listx
+            // with a new list before calling this.
             groupDiscountDataGrid.ItemsSource = listx;
             // SaveDiscount compares against this count to choose between update-in-place and
             // delete-and-reinsert.
@@ -171,7 +171,7 @@ namespace dorsato
                     {
                         SqlConnection consql = new SqlConnection(conString);
                         consql.Open();
-                        string strValues = "@account , " + listx[i].DISCOUNT1 + " , " + listx[i].DISCOUNT2 + " , " + listx[i].DISCOUNT3 + " , " + listx[i].DISCOUNT4 + " , " + listx[i].DISCOUNT5 + " , " + listx[i].DISCOUNT6 + " , " + listx[i].DISCOUNT7 + " , " + listx[i].DISCOUNT8 + " , " + listx[i].DISCOUNT9 + " , " + listx[i].DISCOUNT10 + " , @type , @flag , @number , " + listx[i].QUANTITY_BREAK1 + " , " + listx[i].QUANTITY_BREAK2 + " , " + listx[i].QUANTITY_BREAK3 + " , " + listx[i].QUANTITY_BREAK4 + " , " + listx[i].QUANTITY_BREAK5 + " , " + listx[i].QUANTITY_BREAK6 + " , " + listx[i].QUANTITY_BREAK7 + " , " + listx[i].QUANTITY_BREAK8 + " , " + listx[i].QUANTITY_BREAK9 + " , " + listx[i].QUANTITY_BREAK10;
+                        string strValues = "@account , " + listx[i].DISCOUNT1.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT2.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT3.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT4.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT5.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT6.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT7.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT8.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT9.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT10.ToString(CultureInfo.InvariantCulture) + " , @type , @flag , @number , " + listx[i].QUANTITY_BREAK1 + " , " + listx[i].QUANTITY_BREAK2 + " , " + listx[i].QUANTITY_BREAK3 + " , " + listx[i].QUANTITY_BREAK4 + " , " + listx[i].QUANTITY_BREAK5 + " , " + listx[i].QUANTITY_BREAK6 + " , " + listx[i].QUANTITY_BREAK7 + " , " + listx[i].QUANTITY_BREAK8 + " , " + listx[i].QUANTITY_BREAK9 + " , " + listx[i].QUANTITY_BREAK10;
                         string strField = "ACCOUNT_NUMBER, DISCOUNT1, DISCOUNT2,DISCOUNT3, DISCOUNT4, DISCOUNT5, DISCOUNT6, DISCOUNT7, DISCOUNT8, DISCOUNT9, DISCOUNT10, DISCOUNT_TYPE, GROUP_OR_ITEM_FLAG, GROUP_OR_ITEM_NUMBER, QUANTITY_BREAK1, QUANTITY_BREAK2, QUANTITY_BREAK3, QUANTITY_BREAK4, QUANTITY_BREAK5, QUANTITY_BREAK6, QUANTITY_BREAK7, QUANTITY_BREAK8, QUANTITY_BREAK9, QUANTITY_BREAK10";
                         string strSQL = "INSERT INTO GroupDiscount(" + strField + ") VALUES(" + strValues + ");";
                         SqlCommand cmd = new SqlCommand(strSQL, consql);
@@ -189,7 +189,7 @@ namespace dorsato
 
                         SqlConnection consql = new SqlConnection(conString);
                         consql.Open();
-                        string strUpdate = "DISCOUNT1=" + listx[i].DISCOUNT1 + " , DISCOUNT2=" + listx[i].DISCOUNT2 + " , DISCOUNT3=" + listx[i].DISCOUNT3 + " , DISCOUNT4=" + listx[i].DISCOUNT4 + " , DISCOUNT5=" + listx[i].DISCOUNT5 + " , DISCOUNT6=" + listx[i].DISCOUNT6 + " , DISCOUNT7=" + listx[i].DISCOUNT7 + " , DISCOUNT8=" + listx[i].DISCOUNT8 + " , DISCOUNT9=" + listx[i].DISCOUNT9 + " , DISCOUNT10=" + listx[i].DISCOUNT10 + " , DISCOUNT_TYPE=@type,GROUP_OR_ITEM_FLAG=@flag, GROUP_OR_ITEM_NUMBER=@number, QUANTITY_BREAK1=" + listx[i].QUANTITY_BREAK1 + ", QUANTITY_BREAK2=" + listx[i].QUANTITY_BREAK2 + ", QUANTITY_BREAK3=" + listx[i].QUANTITY_BREAK3 + ", QUANTITY_BREAK4=" + listx[i].QUANTITY_BREAK4 + ", QUANTITY_BREAK5=" + listx[i].QUANTITY_BREAK5 + ", QUANTITY_BREAK6=" + listx[i].QUANTITY_BREAK6 + ", QUANTITY_BREAK7=" + listx[i].QUANTITY_BREAK7 + ", QUANTITY_BREAK8=" + listx[i].QUANTITY_BREAK8 + ", QUANTITY_BREAK9=" + listx[i].QUANTITY_BREAK9 + ", QUANTITY_BREAK10=" + listx[i].QUANTITY_BREAK10;
+                        string strUpdate = "DISCOUNT1=" + listx[i].DISCOUNT1.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT2=" + listx[i].DISCOUNT2.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT3=" + listx[i].DISCOUNT3.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT4=" + listx[i].DISCOUNT4.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT5=" + listx[i].DISCOUNT5.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT6=" + listx[i].DISCOUNT6.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT7=" + listx[i].DISCOUNT7.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT8=" + listx[i].DISCOUNT8.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT9=" + listx[i].DISCOUNT9.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT10=" + listx[i].DISCOUNT10.ToString(CultureInfo.InvariantCulture) + " , DISCOUNT_TYPE=@type,GROUP_OR_ITEM_FLAG=@flag, GROUP_OR_ITEM_NUMBER=@number, QUANTITY_BREAK1=" + listx[i].QUANTITY_BREAK1 + ", QUANTITY_BREAK2=" + listx[i].QUANTITY_BREAK2 + ", QUANTITY_BREAK3=" + listx[i].QUANTITY_BREAK3 + ", QUANTITY_BREAK4=" + listx[i].QUANTITY_BREAK4 + ", QUANTITY_BREAK5=" + listx[i].QUANTITY_BREAK5 + ", QUANTITY_BREAK6=" + listx[i].QUANTITY_BREAK6 + ", QUANTITY_BREAK7=" + listx[i].QUANTITY_BREAK7 + ", QUANTITY_BREAK8=" + listx[i].QUANTITY_BREAK8 + ", QUANTITY_BREAK9=" + listx[i].QUANTITY_BREAK9 + ", QUANTITY_BREAK10=" + listx[i].QUANTITY_BREAK10;
                         string strSQL = "UPDATE GroupDiscount SET " + strUpdate + " WHERE THIS_RECORD=" + listx[i].THIS_RECORD + ";";
                         SqlCommand cmd = new SqlCommand(strSQL, consql);
                         cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
@@ -202,41 +202,54 @@ namespace dorsato
             }
             else
             {
-                // The delete and the inserts after it run on separate connections with no shared
-                // transaction. A failed insert leaves the account with only the rows inserted
-                // before it.
+                // The delete and the inserts after it share one transaction. A failed insert
+                // throws before the commit, and closing the connection rolls the delete back.
                 SqlConnection consql = new SqlConnection(conString);
                 consql.Open();
+                SqlTransaction trans = consql.BeginTransaction();
                 string strSQL = "DELETE FROM GroupDiscount WHERE ACCOUNT_NUMBER=@account;";
-                SqlCommand cmd = new SqlCommand(strSQL, consql);
+                SqlCommand cmd = new SqlCommand(strSQL, consql, trans);
                 cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
-                cmd.ExecuteNonQuery();
-                consql.Close();
-
-                for (int i = 0; i < listx.Count; i++)
+                try
                 {
-                    consql = new SqlConnection(conString);
-                    consql.Open();
-                    string strValues = "@account , " + listx[i].DISCOUNT1 + " , " + listx[i].DISCOUNT2 + " , " + listx[i].DISCOUNT3 + " , " + listx[i].DISCOUNT4 + " , " + listx[i].DISCOUNT5 + " , " + listx[i].DISCOUNT6 + " , " + listx[i].DISCOUNT7 + " , " + listx[i].DISCOUNT8 + " , " + listx[i].DISCOUNT9 + " , " + listx[i].DISCOUNT10 + " , @type , @flag , @number , " + listx[i].QUANTITY_BREAK1 + " , " + listx[i].QUANTITY_BREAK2 + " , " + listx[i].QUANTITY_BREAK3 + " , " + listx[i].QUANTITY_BREAK4 + " , " + listx[i].QUANTITY_BREAK5 + " , " + listx[i].QUANTITY_BREAK6 + " , " + listx[i].QUANTITY_BREAK7 + " , " + listx[i].QUANTITY_BREAK8 + " , " + listx[i].QUANTITY_BREAK9 + " , " + listx[i].QUANTITY_BREAK10;
-                    string strField = "ACCOUNT_NUMBER, DISCOUNT1, DISCOUNT2,DISCOUNT3, DISCOUNT4,DISCOUNT5, DISCOUNT6,DISCOUNT7, DISCOUNT8,DISCOUNT9,DISCOUNT10,DISCOUNT_TYPE,GROUP_OR_ITEM_FLAG,GROUP_OR_ITEM_NUMBER,QUANTITY_BREAK1, QUANTITY_BREAK2, QUANTITY_BREAK3, QUANTITY_BREAK4,QUANTITY_BREAK5,QUANTITY_BREAK6,QUANTITY_BREAK7,QUANTITY_BREAK8,QUANTITY_BREAK9, QUANTITY_BREAK10";
-                    strSQL = "INSERT INTO GroupDiscount(" + strField + ") VALUES(" + strValues + ");";
-                    cmd = new SqlCommand(strSQL, consql);
-                    cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
-                    cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
-                    cmd.Parameters.AddWithValue("@flag", listx[i].GROUP_OR_ITEM_FLAG.ToString());
-                    cmd.Parameters.AddWithValue("@number", (object)listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
                     cmd.ExecuteNonQuery();
+
+                    for (int i = 0; i < listx.Count; i++)
+                    {
+                        string strValues = "@account , " + listx[i].DISCOUNT1.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT2.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT3.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT4.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT5.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT6.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT7.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT8.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT9.ToString(CultureInfo.InvariantCulture) + " , " + listx[i].DISCOUNT10.ToString(CultureInfo.InvariantCulture) + " , @type , @flag , @number , " + listx[i].QUANTITY_BREAK1 + " , " + listx[i].QUANTITY_BREAK2 + " , " + listx[i].QUANTITY_BREAK3 + " , " + listx[i].QUANTITY_BREAK4 + " , " + listx[i].QUANTITY_BREAK5 + " , " + listx[i].QUANTITY_BREAK6 + " , " + listx[i].QUANTITY_BREAK7 + " , " + listx[i].QUANTITY_BREAK8 + " , " + listx[i].QUANTITY_BREAK9 + " , " + listx[i].QUANTITY_BREAK10;
+                        string strField = "ACCOUNT_NUMBER, DISCOUNT1, DISCOUNT2,DISCOUNT3, DISCOUNT4,DISCOUNT5, DISCOUNT6,DISCOUNT7, DISCOUNT8,DISCOUNT9,DISCOUNT10,DISCOUNT_TYPE,GROUP_OR_ITEM_FLAG,GROUP_OR_ITEM_NUMBER,QUANTITY_BREAK1, QUANTITY_BREAK2, QUANTITY_BREAK3, QUANTITY_BREAK4,QUANTITY_BREAK5,QUANTITY_BREAK6,QUANTITY_BREAK7,QUANTITY_BREAK8,QUANTITY_BREAK9, QUANTITY_BREAK10";
+                        strSQL = "INSERT INTO GroupDiscount(" + strField + ") VALUES(" + strValues + ");";
+                        cmd = new SqlCommand(strSQL, consql, trans);
+                        cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
+                        cmd.Parameters.AddWithValue("@flag", listx[i].GROUP_OR_ITEM_FLAG.ToString());
+                        cmd.Parameters.AddWithValue("@number", (object)listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
+                        cmd.ExecuteNonQuery();
+                    }
+                    trans.Commit();
+                }
+                finally
+                {
                     consql.Close();
                 }
             }
             // Reloading picks up the record numbers the table assigned to inserted rows. It also
             // resets orig_count to the new row count.
+            listx = new List<GroupDisc>();
             populate_disc_group();
             return true;
         }
         private void saveGroupDiscButton_Click(object sender, RoutedEventArgs e)
         {
-            SaveDiscount();
+            try
+            {
+                SaveDiscount();
+            }
+            catch (Exception ex)
+            {
+                Globals.Writelog("SaveDiscount", ex.ToString(), 0);
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void custGrpDiscBox_KeyDown(object sender, KeyEventArgs e)
@@ -417,9 +430,13 @@ namespace dorsato
                                 // The split is a plain comma split that does not look at quotes. A
                                 // comma inside a quoted value therefore moves every later field
                                 // along by one. Field 0 is never used, and fields 1 to 24 become
-                                // @p1 to @p24. Each line therefore needs at least 25 fields, or
-                                // the indexing throws.
+                                // @p1 to @p24. A line with fewer than 25 fields stops the import
+                                // before anything is deleted.
                                 string[] lines = line.Split(',');
+                                if (lines.Length < 25)
+                                {
+                                    throw new FormatException("Fewer than 25 fields: " + line);
+                                }
                                 // Account codes are compared with their surrounding quotes. They
                                 // are rewritten to the same "_A" to "_E" references that the
                                 // Default Matrix list loads. Codes not listed here are kept
@@ -451,11 +468,10 @@ namespace dorsato
                             }
                         }
                     }
-                    catch (Exception ex) { MessageBox.Show(ex.Message); }
+                    catch (Exception ex) { MessageBox.Show(ex.Message); return; }
 
-                    // If reading the file failed, the error has already been shown and paramArr
-                    // holds only the lines read before the failure. With no lines at all, nothing
-                    // is deleted or inserted.
+                    // If reading the file failed, the error has already been shown and nothing is
+                    // deleted or inserted. With no lines at all, nothing is deleted or inserted.
                     try
                     {
                         string conString = Globals.DBstring;
@@ -479,10 +495,10 @@ namespace dorsato
                         MessageBox.Show(ex.ToString());
                     }
 
-                    // Only SqlException is caught in the delete and insert steps. Other
-                    // exceptions, such as a short CSV line, are not handled here. If an insert
-                    // fails partway, the table holds the rows inserted so far, because the delete
-                    // has already run.
+                    // Only SqlException is caught in the delete and insert steps; a short CSV line
+                    // has already stopped the import while reading. If an insert fails partway,
+                    // the table holds the rows inserted so far, because the delete has already
+                    // run.
                     try
                     {
                         string conString = Globals.DBstring;

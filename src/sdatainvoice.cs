@@ -49,7 +49,7 @@ namespace dorsato
         {
 
             // Stays at the default Guid unless a resource is read, so a lookup that finds nothing
-            // or fails returns this value and the caller is not told.
+            // returns this value. A lookup that fails throws to the caller.
             Guid resultuuid = new Guid();
 
             try
@@ -102,9 +102,10 @@ namespace dorsato
             }
             catch (Exception e)
             {
-                // Every exception is swallowed here and only written to the console, so a lookup
-                // failure still lets the document be built and posted.
+                // The exception is written to the console and passed on, so no document is posted
+                // with an empty account, commodity or bank reference.
                 Console.WriteLine(e.ToString());
+                throw;
             }
 
             return (resultuuid);

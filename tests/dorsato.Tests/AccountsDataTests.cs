@@ -13,7 +13,7 @@ namespace dorsato.Tests
         public AccountsDataTests()
         {
             Globals.L50string = Environment.GetEnvironmentVariable("DORSATO_L50")
-                ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=55432;Database=accounts;Uid=postgres;BoolsAsChar=0";
+                ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=55432;Database=accounts;Uid=postgres;BoolsAsChar=0;UseDeclareFetch=1";
         }
 
         private static double[] Row(double[,] matrix, int row)
@@ -56,6 +56,8 @@ namespace dorsato.Tests
             Assert.Equal("TH5 7DD", site.POST_CODE);
             Assert.Equal("Site office", site.CONTACT);
             Assert.Equal("07700 900001", site.TELEPHONE);
+            Assert.Equal("Site 1", site.REF);
+            Assert.Equal("site1@abbey.example", site.E_MAIL);
             Assert.Contains(customer.Addresses, address => address.POST_CODE == "HB1 2EE");
         }
 

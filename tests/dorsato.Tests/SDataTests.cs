@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Xml.Linq;
 using dorsato;
 using Xunit;
@@ -61,6 +62,12 @@ namespace dorsato.Tests
             Assert.Equal(new[] { -12.92m, -10m }, Values(invoice.Element("receipts"), "grossTotal"));
             Assert.All(invoice.Element("receipts").Element("Entries").Elements(),
                 receipt => Assert.Equal(account, Guid.Parse(receipt.Element("tradingAccount").Element("UUID").Value)));
+        }
+
+        [Fact]
+        public void A_failed_lookup_throws_rather_than_giving_an_empty_reference()
+        {
+            Assert.ThrowsAny<WebException>(() => sdatainvoice.getuuid(Lookup + "customers?format=json"));
         }
 
         [Fact]
