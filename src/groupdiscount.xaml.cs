@@ -42,7 +42,7 @@ namespace dorsato
             SqlCommand cmd = new SqlCommand(strSQL, consql);
             // A null account reference is sent as an empty string. The command stays valid, and
             // the query matches only rows with an empty ACCOUNT_NUMBER.
-            cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
+            cmd.Parameters.AddWithValue("@account", customer.ACCOUNT_REF ?? string.Empty);
             cmd.ExecuteNonQuery();
             SqlDataReader thisReader = cmd.ExecuteReader();
             int j = 0;
@@ -77,7 +77,7 @@ namespace dorsato
                 listx[j].QUANTITY_BREAK9 = Convert.ToInt32(thisReader["QUANTITY_BREAK9"]);
                 listx[j].QUANTITY_BREAK10 = Convert.ToInt32(thisReader["QUANTITY_BREAK10"]);
                 j = j + 1;
-            };
+            }
             thisReader.Close();
             consql.Close();
             // Rows are appended to whatever listx already holds, so every caller replaces listx
@@ -175,10 +175,10 @@ namespace dorsato
                         string strField = "ACCOUNT_NUMBER, DISCOUNT1, DISCOUNT2,DISCOUNT3, DISCOUNT4, DISCOUNT5, DISCOUNT6, DISCOUNT7, DISCOUNT8, DISCOUNT9, DISCOUNT10, DISCOUNT_TYPE, GROUP_OR_ITEM_FLAG, GROUP_OR_ITEM_NUMBER, QUANTITY_BREAK1, QUANTITY_BREAK2, QUANTITY_BREAK3, QUANTITY_BREAK4, QUANTITY_BREAK5, QUANTITY_BREAK6, QUANTITY_BREAK7, QUANTITY_BREAK8, QUANTITY_BREAK9, QUANTITY_BREAK10";
                         string strSQL = "INSERT INTO GroupDiscount(" + strField + ") VALUES(" + strValues + ");";
                         SqlCommand cmd = new SqlCommand(strSQL, consql);
-                        cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@account", customer.ACCOUNT_REF ?? string.Empty);
                         cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
                         cmd.Parameters.AddWithValue("@flag", listx[i].GROUP_OR_ITEM_FLAG.ToString());
-                        cmd.Parameters.AddWithValue("@number", (object)listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@number", listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
                         cmd.ExecuteNonQuery();
                         consql.Close();
                     }
@@ -194,7 +194,7 @@ namespace dorsato
                         SqlCommand cmd = new SqlCommand(strSQL, consql);
                         cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
                         cmd.Parameters.AddWithValue("@flag", listx[i].GROUP_OR_ITEM_FLAG.ToString());
-                        cmd.Parameters.AddWithValue("@number", (object)listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@number", listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
                         cmd.ExecuteNonQuery();
                         consql.Close();
                     }
@@ -209,7 +209,7 @@ namespace dorsato
                 SqlTransaction trans = consql.BeginTransaction();
                 string strSQL = "DELETE FROM GroupDiscount WHERE ACCOUNT_NUMBER=@account;";
                 SqlCommand cmd = new SqlCommand(strSQL, consql, trans);
-                cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
+                cmd.Parameters.AddWithValue("@account", customer.ACCOUNT_REF ?? string.Empty);
                 try
                 {
                     cmd.ExecuteNonQuery();
@@ -220,10 +220,10 @@ namespace dorsato
                         string strField = "ACCOUNT_NUMBER, DISCOUNT1, DISCOUNT2,DISCOUNT3, DISCOUNT4,DISCOUNT5, DISCOUNT6,DISCOUNT7, DISCOUNT8,DISCOUNT9,DISCOUNT10,DISCOUNT_TYPE,GROUP_OR_ITEM_FLAG,GROUP_OR_ITEM_NUMBER,QUANTITY_BREAK1, QUANTITY_BREAK2, QUANTITY_BREAK3, QUANTITY_BREAK4,QUANTITY_BREAK5,QUANTITY_BREAK6,QUANTITY_BREAK7,QUANTITY_BREAK8,QUANTITY_BREAK9, QUANTITY_BREAK10";
                         strSQL = "INSERT INTO GroupDiscount(" + strField + ") VALUES(" + strValues + ");";
                         cmd = new SqlCommand(strSQL, consql, trans);
-                        cmd.Parameters.AddWithValue("@account", (object)customer.ACCOUNT_REF ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@account", customer.ACCOUNT_REF ?? string.Empty);
                         cmd.Parameters.AddWithValue("@type", listx[i].DISCOUNT_TYPE.ToString());
                         cmd.Parameters.AddWithValue("@flag", listx[i].GROUP_OR_ITEM_FLAG.ToString());
-                        cmd.Parameters.AddWithValue("@number", (object)listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@number", listx[i].GROUP_OR_ITEM_NUMBER ?? string.Empty);
                         cmd.ExecuteNonQuery();
                     }
                     trans.Commit();
@@ -281,59 +281,50 @@ namespace dorsato
             // and both 9 ("Z") and 10 ("Default") map to "_Z". When nothing is selected (-1),
             // ACCOUNT_REF keeps whatever value new Customer() gives it.
             int usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "0")
+            if (usemat == 0)
             {
                 customer.ACCOUNT_REF = "_A";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "1")
+            }
+            if (usemat == 1)
             {
                 customer.ACCOUNT_REF = "_B";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "2")
+            }
+            if (usemat == 2)
             {
                 customer.ACCOUNT_REF = "_C";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "3")
+            }
+            if (usemat == 3)
             {
                 customer.ACCOUNT_REF = "_D";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "4")
+            }
+            if (usemat == 4)
             {
                 customer.ACCOUNT_REF = "_E";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "5")
+            }
+            if (usemat == 5)
             {
                 customer.ACCOUNT_REF = "_F";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "6")
+            }
+            if (usemat == 6)
             {
                 customer.ACCOUNT_REF = "_G";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "7")
+            }
+            if (usemat == 7)
             {
                 customer.ACCOUNT_REF = "_H";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "8")
+            }
+            if (usemat == 8)
             {
                 customer.ACCOUNT_REF = "_I";
-            };
-            usemat = DefaultMatrixList.SelectedIndex;
-            if (usemat.ToString() == "9")
+            }
+            if (usemat == 9)
             {
                 customer.ACCOUNT_REF = "_Z";
-            };
-            if (DefaultMatrixList.SelectedIndex.ToString() == "10")
+            }
+            if (usemat == 10)
             {
                 customer.ACCOUNT_REF = "_Z";
-            };
+            }
             // The band reference is used as ACCOUNT_NUMBER, so saving writes to the band's rows in
             // the same way as to a customer's rows.
             populate_disc_group();
