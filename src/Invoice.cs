@@ -50,7 +50,7 @@ namespace dorsato
             Bank_code = "1230";
             Nominal_code = "6000";
 
-            Invoice_date = string.Format("{0:yyyyMMdd HH:mm:ss}", now); ;
+            Invoice_date = string.Format("{0:yyyyMMdd HH:mm:ss}", now);
 
         }
 

@@ -91,11 +91,11 @@ namespace dorsato
                     userlist[i].username = dr["username"].ToString();
                     userlist[i].password = dr["password"].ToString();
                     userlist[i].FullName = dr["FullName"].ToString();
-                    userlist[i].IsManager = dr["IsManager"].ToString() == "Y" ? true : false;
-                    userlist[i].IsAdministrator = dr["IsAdministrator"].ToString() == "Y" ? true : false;
-                    userlist[i].CanCredit = dr["CanCredit"].ToString() == "Y" ? true : false;
-                    userlist[i].CanDiscount = dr["CanDiscount"].ToString() == "Y" ? true : false;
-                    userlist[i].CanPriceChange = dr["CanPriceChange"].ToString() == "Y" ? true : false;
+                    userlist[i].IsManager = dr["IsManager"].ToString() == "Y";
+                    userlist[i].IsAdministrator = dr["IsAdministrator"].ToString() == "Y";
+                    userlist[i].CanCredit = dr["CanCredit"].ToString() == "Y";
+                    userlist[i].CanDiscount = dr["CanDiscount"].ToString() == "Y";
+                    userlist[i].CanPriceChange = dr["CanPriceChange"].ToString() == "Y";
                     userlist[i].New = false;
                     usercount = i;
                     i++;
