@@ -412,14 +412,13 @@ namespace dorsato
                     if (stock_rows > 1)
                     {
 
-                        int pass = 0;
                         while (L50reader.Read())
                         {
                             if (L50reader.GetValue(1).ToString() != "")      //We're not interested in empty barcodes
                             {
-                                string x1 = L50reader.GetValue(0).ToString();
+                                string stock_code = L50reader.GetValue(0).ToString();
 
-                                string x2 = L50reader.GetValue(1).ToString();
+                                string barcode = L50reader.GetValue(1).ToString();
 
                                 STMT = "INSERT INTO Alt_stock_codes(altlookup, stock_code, catalogue) VALUES("
 
@@ -431,15 +430,14 @@ namespace dorsato
 
                                 Globals.Writelog("barcode_cache_update", STMT, 3);
                                 com = new SqlCommand(STMT, PosCon);
-                                com.Parameters.AddWithValue("@altlookup", x2);
-                                com.Parameters.AddWithValue("@stock_code", x1);
+                                com.Parameters.AddWithValue("@altlookup", barcode);
+                                com.Parameters.AddWithValue("@stock_code", stock_code);
 
                                 com.ExecuteNonQuery();
 
 
 
                             }
-                            pass++;
                         }
 
                     }
